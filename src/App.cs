@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.IO;
+using System.Diagnostics;
+using System.Reflection;
+
+namespace Matryoshka
+{
+	/// <summary>
+	/// Interaction logic for App.xaml
+	/// </summary>
+	public partial class App : Application
+	{
+		const string SettingsFile = "Matryoshka.ini";
+
+		protected override void OnStartup(StartupEventArgs e)
+		{
+			var location = GetExecutingLocation();
+
+			//SettingsFileÇ∆TargetFileÇÃóLñøÇí≤Ç◊ÇÈÅB
+			string SettingsPath = Path.Combine(location, SettingsFile);
+			if (!File.Exists(SettingsPath))
+			{
+				MessageBox.Show("Settings file(.ini) not found.");
+				Current.Shutdown();
+				return;
+			}
+
+			//SettingsFileÇì«Ç›çûÇÒÇ≈ParamsÇçÏÇ¡ÇƒÅAÉvÉçÉZÉXÇégópÅB
+			Dictionary<string, string> Params = new Dictionary<string, string>();
+			foreach (var param in File.ReadAllLines(SettingsPath))
+			{
+				// Split into at most two parts, so a value may itself contain '='; lines without
+				// '=' are skipped.
+				var item = param.Split(new string[] { "=" }, 2, StringSplitOptions.None);
+				if (item.Length < 2)
+					continue;
+				// Keys are lowercased, so "Target" and "target" both match; a repeated key throws
+				// and ends startup.
+				Params.Add(item[0].ToLower(), item[1]);
+			}
+
+			//TargetFileÇì«Ç›çûÇÒÇ≈ÉtÉãÉpÉXÇçÏÇ¡ÇƒÅAóLñøÇí≤Ç◊ÇÈÅB
+			string Target = Params.ContainsKey("target") ? Params["target"] : "";
+			// With no target key, Target is empty and the path is the launcher's folder, which
+			// File.Exists rejects.
+			string TargetPath = Path.Combine(location, Target);
+			if (!File.Exists(TargetPath))
+			{
+				MessageBox.Show("Target file not found.");
+				Current.Shutdown();
+				return;
+			}
+
+			// Arguments are joined by spaces without re-quoting, so an argument containing spaces
+			// splits in the target.
+			string Arguments = string.Join(" ", e.Args);
+
+			//ÉvÉçÉZÉXééçsã£ã´Çê›íËÇµÇƒÅATargetFileÇã≠êßéùçsÅB
+			ProcessStartInfo startInfo = new ProcessStartInfo()
+			{
+				Verb = "open",
+				FileName = TargetPath,
+				Arguments = Arguments,
+				WorkingDirectory = Path.GetDirectoryName(TargetPath),
+				UseShellExecute = true
+			};
+			try
+			{
+				// A failed start is swallowed, so the launcher still exits silently.
+				Process.Start(startInfo);
+			}
+			catch (Exception Not_Found_Target_or_Can_Not_Access)
+			{
+			}
+
+			Current.Shutdown();
+		}
+
+		public static string GetExecutingLocation()
+		{
+			try
+			{
+				return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+			}
+			catch (Exception Can_Not_Access)
+			{
+				throw;
+			}
+		}
+	}
+}
