@@ -5,6 +5,7 @@ using System.Windows;
 using System.IO;
 using System.Diagnostics;
 using System.Reflection;
+using System.Text.RegularExpressions;
 
 namespace Matryoshka
 {
@@ -54,9 +55,8 @@ namespace Matryoshka
 				return;
 			}
 
-			// Arguments are joined by spaces without re-quoting, so an argument containing spaces
-			// splits in the target.
-			string Arguments = string.Join(" ", e.Args);
+			// Each argument is quoted by the Windows command-line rules, so it reaches the target whole.
+			string Arguments = string.Join(" ", e.Args.Select(arg => "\"" + Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)\z", @"$1$1") + "\""));
 
 			//ÉvÉçÉZÉXééçsã£ã´Çê›íËÇµÇƒÅATargetFileÇã≠êßéùçsÅB
 			ProcessStartInfo startInfo = new ProcessStartInfo()
