@@ -38,9 +38,9 @@ namespace Matryoshka
 				var item = param.Split(new string[] { "=" }, 2, StringSplitOptions.None);
 				if (item.Length < 2)
 					continue;
-				// Keys are lowercased, so "Target" and "target" both match; a repeated key throws
-				// and ends startup.
-				Params.Add(item[0].ToLower(), item[1]);
+				// Keys and values are trimmed and keys lowercased, so "Target = x" and "target=x"
+				// both match; a repeated key takes the last value.
+				Params[item[0].Trim().ToLower()] = item[1].Trim();
 			}
 
 			//TargetFileÇì«Ç›çûÇÒÇ≈ÉtÉãÉpÉXÇçÏÇ¡ÇƒÅAóLñøÇí≤Ç◊ÇÈÅB
@@ -65,11 +65,12 @@ namespace Matryoshka
 				FileName = TargetPath,
 				Arguments = Arguments,
 				WorkingDirectory = Path.GetDirectoryName(TargetPath),
+				ErrorDialog = true,
 				UseShellExecute = true
 			};
 			try
 			{
-				// A failed start is swallowed, so the launcher still exits silently.
+				// A failed start is shown in the shell's error dialog, then the launcher exits.
 				Process.Start(startInfo);
 			}
 			catch (Exception Not_Found_Target_or_Can_Not_Access)
